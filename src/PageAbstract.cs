@@ -156,7 +156,7 @@ namespace Quatelix
             }
         }
 
-        public void FadeTo(GameObject target, float alpha, float time, float delay, string oncomplete = "")
+        public void FadeTo(GameObject target, float alpha, float time, float delay = 0f, string oncomplete = "")
         {
 
             // Only the first graphic's tween carries oncomplete, so the callback fires once rather

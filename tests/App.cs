@@ -1,0 +1,151 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+/// <summary>A copy of stubs/media served by python3 on a free loopback port.</summary>
+public sealed class MediaServer : IDisposable
+{
+	private Process _process;
+	public readonly string Folder = Temp();
+	public readonly int Port;
+
+	public MediaServer()
+	{
+		string source = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(source, "stubs/media"))) source = Path.GetDirectoryName(source);
+		foreach (string file in Directory.GetFiles(Path.Combine(source, "stubs/media"))) File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		Start();
+	}
+
+	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
+
+	public static string Temp()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "quatelix-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		return folder;
+	}
+
+	public void Start()
+	{
+		_process = Process.Start(new ProcessStartInfo("python3", "-m http.server " + Port + " --bind 127.0.0.1 --directory " + Folder) { RedirectStandardError = true, RedirectStandardOutput = true });
+		_process.ErrorDataReceived += (s, e) => { };
+		_process.BeginErrorReadLine();
+		for (int i = 0; i < 300; i++)
+		{
+			try
+			{
+				using (new TcpClient("127.0.0.1", Port)) return;
+			}
+			catch (SocketException)
+			{
+				Thread.Sleep(100);
+			}
+		}
+		throw new Exception("media server did not start");
+	}
+
+	public void Stop()
+	{
+		if (_process == null) return;
+		_process.Kill();
+		_process.WaitForExit();
+		_process = null;
+	}
+
+	public void Dispose()
+	{
+		Stop();
+	}
+}
+
+/// <summary>The built player, run as a user does: commands in, printed lines out.</summary>
+public sealed class App : IDisposable
+{
+	private readonly Process _process;
+	private readonly StringBuilder _output = new StringBuilder();
+	private int _screens;
+
+	public App(string media, string data, string lang = "C")
+	{
+		var start = new ProcessStartInfo("dotnet", "Player.dll --media " + media + " --data " + data)
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+		};
+		start.Environment["LANG"] = lang;
+		start.Environment.Remove("LC_ALL");
+		_process = Process.Start(start);
+		_process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+		_process.BeginOutputReadLine();
+	}
+
+	public string Output { get { lock (_output) return _output.ToString(); } }
+
+	public App Send(params string[] commands)
+	{
+		foreach (string command in commands) _process.StandardInput.WriteLine(command);
+		return this;
+	}
+
+	/// <summary>Waits for the text in the output, and returns the output.</summary>
+	public string Until(string text, int seconds = 60)
+	{
+		for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds; Thread.Sleep(50))
+		{
+			if (Output.Contains(text)) return Output;
+		}
+		throw new TimeoutException("no \"" + text + "\" in:\n" + Output);
+	}
+
+	/// <summary>The next screen, once the commands sent before it have run.</summary>
+	public string Screen()
+	{
+		Send("screen");
+		_screens++;
+		for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 90; Thread.Sleep(50))
+		{
+			string[] blocks = Output.Split("== screen\n");
+			if (blocks.Length > _screens && blocks[_screens].Contains("== end")) return blocks[_screens].Split("== end")[0];
+		}
+		throw new TimeoutException("no screen in:\n" + Output);
+	}
+
+	/// <summary>Passes the age gate as an adult of the first country.</summary>
+	public App PassAge()
+	{
+		return Send("until Stage/PageAge 30", "wait 1",
+			"type Stage/PageAge/Birthdate/InputDay 1", "type Stage/PageAge/Birthdate/InputMonth 1", "type Stage/PageAge/Birthdate/InputYear 1980",
+			"click Stage/PageAge/ButtonValid");
+	}
+
+	/// <summary>Waits until the home page takes touches and returns its screen.</summary>
+	public string Home()
+	{
+		Send("until Stage/PageHome 60", "wait 1.5");
+		return Screen();
+	}
+
+	public void Dispose()
+	{
+		try
+		{
+			Send("quit");
+			if (!_process.WaitForExit(10000)) _process.Kill();
+		}
+		catch (Exception)
+		{
+			_process.Kill();
+		}
+	}
+}

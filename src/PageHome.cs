@@ -105,7 +105,7 @@ namespace Quatelix
 			FadeTo (_title.gameObject, 0, 0.25f, 0f);
 			MoveBy (_buttonScrollLeft.gameObject, -150, 0, 0.25f, 0);
 			MoveBy (_buttonScrollRight.gameObject, 150, 0, 0.25f, 0);
-			FadeTo (_buttonShare.gameObject, 1, 0.25f, 0f, "HideComplete");
+			FadeTo (_buttonShare.gameObject, 0, 0.25f, 0f, "HideComplete");
 		}
 
 		public override void Resize(float stageWidth, float stageHeight)

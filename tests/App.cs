@@ -14,8 +14,19 @@ public sealed class MediaServer : IDisposable
 	public readonly string Folder = Temp();
 	public readonly int Port;
 
-	public MediaServer()
+	// http.server that sends 1 KiB every 50 ms, so that a download takes a few seconds.
+	private const string Slow = "import functools, http.server, sys, time\n"
+		+ "class Handler(http.server.SimpleHTTPRequestHandler):\n"
+		+ "    def copyfile(self, source, target):\n"
+		+ "        for block in iter(lambda: source.read(1024), b''):\n"
+		+ "            target.write(block)\n"
+		+ "            time.sleep(0.05)\n"
+		+ "http.server.ThreadingHTTPServer(('127.0.0.1', int(sys.argv[1])), functools.partial(Handler, directory=sys.argv[2])).serve_forever()\n";
+	private readonly bool _slow;
+
+	public MediaServer(bool slow = false)
 	{
+		_slow = slow;
 		string source = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(source, "stubs/media"))) source = Path.GetDirectoryName(source);
 		foreach (string file in Directory.GetFiles(Path.Combine(source, "stubs/media"))) File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
@@ -37,7 +48,9 @@ public sealed class MediaServer : IDisposable
 
 	public void Start()
 	{
-		_process = Process.Start(new ProcessStartInfo("python3", "-m http.server " + Port + " --bind 127.0.0.1 --directory " + Folder) { RedirectStandardError = true, RedirectStandardOutput = true });
+		var start = new ProcessStartInfo("python3") { RedirectStandardError = true, RedirectStandardOutput = true };
+		foreach (string arg in _slow ? new[] { "-c", Slow, Port.ToString(), Folder } : new[] { "-m", "http.server", Port.ToString(), "--bind", "127.0.0.1", "--directory", Folder }) start.ArgumentList.Add(arg);
+		_process = Process.Start(start);
 		_process.ErrorDataReceived += (s, e) => { };
 		_process.BeginErrorReadLine();
 		for (int i = 0; i < 300; i++)

@@ -9,7 +9,8 @@ using UnityEngine;
 
 public static class Scene
 {
-	// One object a line, indented one space a level: name, components, WxH size, @x,y place.
+	// One object a line, indented one space a level: name, components, WxH size, @x,y place, off
+	// for an object that starts inactive.
 	private const string Stage = @"
 Stage Canvas GraphicRaycaster 1136x640 @568,320
  Main Main
@@ -73,14 +74,15 @@ Stage Canvas GraphicRaycaster 1136x640 @568,320
   ButtonScreen Button Image
   ButtonClose Button Image
   ControlContent Image
-   ButtonTogglePlay Button Image
+   ButtonTogglePlay Button Image off
     Text Text
    ButtonTogglePause Button Image
     Text Text
    ButtonVolumeOn Button Image
     Text Text
-   ButtonVolumeOff Button Image
+   ButtonVolumeOff Button Image off
     Text Text
+   Timeline Slider
   ButtonA Button Image
   ButtonB Button Image
   ButtonC Button Image
@@ -170,14 +172,14 @@ Tuto Tuto
 			first = first ?? gameObject;
 			foreach (string word in words.Skip(1))
 			{
-				if (!word.StartsWith("@") && !char.IsDigit(word[0]))
+				if (word == "off") gameObject.SetActive(false);
+				else if (!word.StartsWith("@") && !char.IsDigit(word[0])) gameObject.AddComponent(_types[word]);
+				else
 				{
-					gameObject.AddComponent(_types[word]);
-					continue;
+					float[] numbers = word.TrimStart('@').Split('x', ',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+					if (word.StartsWith("@")) gameObject.transform.localPosition = new Vector3(numbers[0], numbers[1], 0);
+					else gameObject.transform.sizeDelta = new Vector2(numbers[0], numbers[1]);
 				}
-				float[] numbers = word.TrimStart('@').Split('x', ',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
-				if (word.StartsWith("@")) gameObject.transform.localPosition = new Vector3(numbers[0], numbers[1], 0);
-				else gameObject.transform.sizeDelta = new Vector2(numbers[0], numbers[1]);
 			}
 		}
 		return first;

@@ -72,8 +72,7 @@ namespace Quatelix
 		
 		public override void Hide()
 		{
-			// Calls base.Show, not base.Hide, on the way out.
-			base.Show ();
+			base.Hide ();
 			
 			FadeTo (_buttonModeCardboard.gameObject, 0, 0.25f, 0f);
 			FadeTo (_buttonModeNormal.gameObject, 0, 0.25f, 0f);

@@ -86,8 +86,7 @@ namespace Quatelix
 		
 		public override void Hide()
 		{
-			// Calls base.Show, not base.Hide, on the way out.
-			base.Show ();
+			base.Hide ();
 
 			foreach (Button buttonShare in _buttonShares) {
 				if (buttonShare != null) {

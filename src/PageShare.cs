@@ -106,7 +106,7 @@ namespace Quatelix
 		}
 		
 		public override void Hide(){
-			base.Show();
+			base.Hide();
 			foreach(Button buttonShare in _buttonShares){
 				if(buttonShare!=null){
 					FadeTo(buttonShare.gameObject, 0f, 0.25f, 0f);

@@ -74,7 +74,7 @@ namespace Quatelix
 		}
 		
 		public override void Hide(){
-			base.Show();
+			base.Hide();
 			
 			// _currentTutoIndex equals _tutos.Length once all steps are done, so there is no step
 			// left to hide.

@@ -104,6 +104,8 @@ namespace Quatelix
 			Text textVolumeOff = _buttonVolumeOff.transform.Find("Text").GetComponent<Text>();
 			textVolumeOff.text = UtilLocalization.AddSpaces(Config.instance.GetText("PageVideoSoundOff"));
 			_buttonVolumeOff.onClick.AddListener(_OnVolume);
+			_timeline = _controlContent.transform.Find("Timeline").GetComponent<Slider>();
+			_timeline.onValueChanged.AddListener(_onTimelineChange);
 			
 			//DEBUG
 			transform.Find("ButtonA").GetComponent<Button>().onClick.AddListener(_OnA);

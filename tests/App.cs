@@ -149,6 +149,23 @@ public sealed class App : IDisposable
 		return Screen();
 	}
 
+	public static string Card(int number, string path)
+	{
+		return "Stage/PageHome/ScrollContent/Media(Clone)#" + number + "/Content/" + path;
+	}
+
+	/// <summary>From the home page, plays the card in the mode, past the tutorial, and waits for the controls.</summary>
+	public App Play(int card, string mode)
+	{
+		return Send("click " + Card(card, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1", "click Stage/PageMode/ButtonMode" + mode,
+			"until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo/ControlContent/ButtonTogglePause 10", "wait 0.6");
+	}
+
+	public int Count(string text)
+	{
+		return Output.Split(text).Length - 1;
+	}
+
 	public void Dispose()
 	{
 		try
@@ -160,5 +177,38 @@ public sealed class App : IDisposable
 		{
 			_process.Kill();
 		}
+	}
+}
+
+/// <summary>A media server, and a data folder past the age gate with the first and the last cards downloaded.</summary>
+public sealed class Downloaded : IDisposable
+{
+	public readonly MediaServer Server = new MediaServer();
+	private readonly string _data = MediaServer.Temp();
+
+	public Downloaded()
+	{
+		using (var app = new App(Server.Url, _data))
+		{
+			app.PassAge().Home();
+			app.Send("click " + App.Card(1, "DownloadContent/ButtonDownload"), "until " + App.Card(1, "PlayContent") + " 30", "click Stage/PageHome/ButtonScrollLeft", "wait 1.5",
+				"click " + App.Card(3, "DownloadContent/ButtonDownload"), "until " + App.Card(3, "PlayContent") + " 30");
+			app.Screen();
+		}
+	}
+
+	/// <summary>Starts on a copy of the data folder and waits for the home page.</summary>
+	public App Start()
+	{
+		string data = MediaServer.Temp();
+		foreach (string file in Directory.GetFiles(_data)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+		var app = new App(Server.Url, data);
+		app.Home();
+		return app;
+	}
+
+	public void Dispose()
+	{
+		Server.Dispose();
 	}
 }

@@ -6,17 +6,10 @@ using Xunit;
 
 public class HomeTest
 {
-	private const string Cards = "Stage/PageHome/ScrollContent/";
-
 	/// <summary>The titles of the card in view: those that are fully shown.</summary>
 	private static string InView(string screen)
 	{
 		return string.Join("|", Regex.Matches(screen, "Content/Title\\w+ \"([^\"]*)\"\n").Select(m => m.Groups[1].Value));
-	}
-
-	private static string Card(int number, string path)
-	{
-		return Cards + "Media(Clone)#" + number + "/Content/" + path;
 	}
 
 	[Fact]
@@ -57,16 +50,16 @@ public class HomeTest
 			using (var app = new App(server.Url, data))
 			{
 				app.PassAge().Home();
-				app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + Card(3, "DownloadContent/ButtonDownload"), "wait 1.2");
+				app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + App.Card(3, "DownloadContent/ButtonDownload"), "wait 1.2");
 				string progress = app.Screen();
-				Assert.Contains(Card(3, "ProgressContent/ProgressTitle \"D o w n l o a d i n g\"\n"), progress);
+				Assert.Contains(App.Card(3, "ProgressContent/ProgressTitle \"D o w n l o a d i n g\"\n"), progress);
 				float share = float.Parse(Regex.Match(progress, "ProgressBar/Current scale=([0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 				Assert.InRange(share, 0.01f, 0.99f);
 
-				app.Send("until " + Card(3, "PlayContent") + " 60", "wait 1");
+				app.Send("until " + App.Card(3, "PlayContent") + " 60", "wait 1");
 				string done = app.Screen();
-				Assert.Contains(Card(3, "PlayContent/ButtonPlay button\n"), done);
-				Assert.Contains(Card(3, "PlayContent/ButtonDelete button\n"), done);
+				Assert.Contains(App.Card(3, "PlayContent/ButtonPlay button\n"), done);
+				Assert.Contains(App.Card(3, "PlayContent/ButtonDelete button\n"), done);
 				Assert.DoesNotContain("ProgressContent", done);
 				foreach (string file in new[] { "city.mp4", "city_left.wav", "city_right.wav", "city_back.wav" })
 				{
@@ -75,9 +68,9 @@ public class HomeTest
 			}
 			using (var app = new App(server.Url, data))
 			{
-				Assert.Contains(Card(1, "DownloadContent/ButtonDownload button"), app.Home());
+				Assert.Contains(App.Card(1, "DownloadContent/ButtonDownload button"), app.Home());
 				app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5");
-				Assert.Contains(Card(3, "PlayContent/ButtonPlay button"), app.Screen());
+				Assert.Contains(App.Card(3, "PlayContent/ButtonPlay button"), app.Screen());
 			}
 		}
 	}
@@ -92,20 +85,20 @@ public class HomeTest
 			app.PassAge().Home();
 			string video = Path.Combine(server.Folder, "forest.mp4");
 			File.Move(video, video + ".away");
-			app.Send("click " + Card(1, "DownloadContent/ButtonDownload"), "wait 2.5");
-			Assert.Contains(Card(1, "DownloadContent/ButtonDownload button\n"), app.Screen());
+			app.Send("click " + App.Card(1, "DownloadContent/ButtonDownload"), "wait 2.5");
+			Assert.Contains(App.Card(1, "DownloadContent/ButtonDownload button\n"), app.Screen());
 			Assert.Contains("load error video : 404", app.Output);
 			Assert.False(File.Exists(Path.Combine(data, "forest.mp4")));
 
 			File.Move(video + ".away", video);
 			server.Stop();
-			app.Send("click " + Card(1, "DownloadContent/ButtonDownload"), "wait 2.5");
-			Assert.Contains(Card(1, "DownloadContent/ButtonDownload button\n"), app.Screen());
+			app.Send("click " + App.Card(1, "DownloadContent/ButtonDownload"), "wait 2.5");
+			Assert.Contains(App.Card(1, "DownloadContent/ButtonDownload button\n"), app.Screen());
 			Assert.False(File.Exists(Path.Combine(data, "forest.mp4")));
 
 			server.Start();
-			app.Send("click " + Card(1, "DownloadContent/ButtonDownload"), "until " + Card(1, "PlayContent") + " 30", "wait 1");
-			Assert.Contains(Card(1, "PlayContent/ButtonPlay button\n"), app.Screen());
+			app.Send("click " + App.Card(1, "DownloadContent/ButtonDownload"), "until " + App.Card(1, "PlayContent") + " 30", "wait 1");
+			Assert.Contains(App.Card(1, "PlayContent/ButtonPlay button\n"), app.Screen());
 			Assert.True(File.Exists(Path.Combine(data, "forest.mp4")));
 		}
 	}
@@ -118,21 +111,21 @@ public class HomeTest
 		using (var app = new App(server.Url, data))
 		{
 			app.PassAge().Home();
-			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + Card(3, "DownloadContent/ButtonDownload"), "until " + Card(3, "PlayContent") + " 30", "wait 1",
-				"click " + Card(3, "PlayContent/ButtonDelete"), "wait 1");
+			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + App.Card(3, "DownloadContent/ButtonDownload"), "until " + App.Card(3, "PlayContent") + " 30", "wait 1",
+				"click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1");
 			string ask = app.Screen();
-			Assert.Contains(Card(3, "DeleteContent/DeleteTitle \"D e l e t e   t h i s   v i d e o ?\"\n"), ask);
-			Assert.Contains(Card(3, "DeleteContent/ButtonDeleteYes button\n"), ask);
-			Assert.Contains(Card(3, "DeleteContent/ButtonDeleteNo button\n"), ask);
+			Assert.Contains(App.Card(3, "DeleteContent/DeleteTitle \"D e l e t e   t h i s   v i d e o ?\"\n"), ask);
+			Assert.Contains(App.Card(3, "DeleteContent/ButtonDeleteYes button\n"), ask);
+			Assert.Contains(App.Card(3, "DeleteContent/ButtonDeleteNo button\n"), ask);
 			Assert.DoesNotContain("PlayContent", ask);
 
-			app.Send("click " + Card(3, "DeleteContent/ButtonDeleteNo"), "wait 1");
-			Assert.Contains(Card(3, "PlayContent/ButtonPlay button\n"), app.Screen());
+			app.Send("click " + App.Card(3, "DeleteContent/ButtonDeleteNo"), "wait 1");
+			Assert.Contains(App.Card(3, "PlayContent/ButtonPlay button\n"), app.Screen());
 			string[] files = { "city.mp4", "city_left.wav", "city_right.wav", "city_back.wav" };
 			Assert.All(files, file => Assert.True(File.Exists(Path.Combine(data, file))));
 
-			app.Send("click " + Card(3, "PlayContent/ButtonDelete"), "wait 1", "click " + Card(3, "DeleteContent/ButtonDeleteYes"), "wait 1");
-			Assert.Contains(Card(3, "DownloadContent/ButtonDownload button\n"), app.Screen());
+			app.Send("click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1", "click " + App.Card(3, "DeleteContent/ButtonDeleteYes"), "wait 1");
+			Assert.Contains(App.Card(3, "DownloadContent/ButtonDownload button\n"), app.Screen());
 			Assert.All(files, file => Assert.False(File.Exists(Path.Combine(data, file))));
 		}
 	}
@@ -154,8 +147,8 @@ public class HomeTest
 			using (var app = new App(server.Url, data))
 			{
 				app.Home();
-				app.Send("click Stage/PageHome/ButtonScrollRight", "wait 1.5", "click " + Card(2, "DownloadContent/ButtonDownload"), "until " + Card(2, "PlayContent") + " 30", "wait 1",
-					"click " + Card(2, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1",
+				app.Send("click Stage/PageHome/ButtonScrollRight", "wait 1.5", "click " + App.Card(2, "DownloadContent/ButtonDownload"), "until " + App.Card(2, "PlayContent") + " 30", "wait 1",
+					"click " + App.Card(2, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1",
 					"click Stage/PageMode/ButtonModeNormal", "until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo 10", "wait 0.5");
 				Assert.Contains("camera Camera_center fov=70\n", app.Screen());
 			}

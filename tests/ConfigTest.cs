@@ -1,10 +1,14 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Quatelix;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
+[Collection("engine")]
 public class ConfigTest
 {
 	[Fact]
@@ -36,5 +40,30 @@ public class ConfigTest
 		Assert.Equal(0, Config.instance.GetNum("paramShareWeibo"));
 		Assert.Equal(1, Config.instance.GetNum("paramShareTwitter"));
 		Assert.Equal("Error: Text is not specified", Config.instance.GetText("noSuchKey"));
+	}
+}
+
+[Collection("engine")]
+public class AgeLayoutTest
+{
+	[Fact]
+	public void ACountryWritingTheMonthFirstSwapsTheDayAndMonthFields()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			Application.persistentDataPath = MediaServer.Temp();
+			Scene.Build();
+			for (int i = 0; i < 3; i++) Engine.Frame();
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Transform birthdate = GameObject.Find("Stage/PageAge/Birthdate").transform;
+		Assert.Equal("United States", GameObject.Find("Stage/PageAge/ButtonCountry/Text").GetComponent<Text>().text);
+		Assert.Equal(0f, birthdate.Find("InputDay").localPosition.x);
+		Assert.Equal(-150f, birthdate.Find("InputMonth").localPosition.x);
 	}
 }

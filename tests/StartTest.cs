@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -5,6 +6,11 @@ public class StartTest
 {
 	private const string Age = "Stage/PageAge/";
 	private const string Error = "Stage/PageAge/Error ";
+
+	private static string[] Birthdate(DateTime date)
+	{
+		return new[] { "type " + Age + "Birthdate/InputDay " + date.Day, "type " + Age + "Birthdate/InputMonth " + date.Month, "type " + Age + "Birthdate/InputYear " + date.Year };
+	}
 
 	[Fact]
 	public void FirstLaunchAsksTheAgeAndLetsOnlyAnAdultOfAnAllowedCountryIn()
@@ -22,12 +28,14 @@ public class StartTest
 			Assert.DoesNotContain(Age + "SelectList", japan);
 			Assert.Contains("ButtonCountry/Text \"Japan\"", japan);
 			Assert.DoesNotContain("InputDay", japan);
+			app.Send("type " + Age + "Birthdate/InputYear " + (DateTime.Today.Year - 19), "click " + Age + "ButtonValid");
+			Assert.Contains(Error + "\"S o r r y", app.Screen());
 
 			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonClose");
 			Assert.Contains("ButtonCountry/Text \"Japan\"", app.Screen());
 
 			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonValid",
-				"type " + Age + "Birthdate/InputDay 45", "type " + Age + "Birthdate/InputMonth 13", "click " + Age + "ButtonValid");
+				"type " + Age + "Birthdate/InputYear", "type " + Age + "Birthdate/InputDay 45", "type " + Age + "Birthdate/InputMonth 13", "click " + Age + "ButtonValid");
 			string clamped = app.Screen();
 			Assert.Contains("InputDay input=\"31\"", clamped);
 			Assert.Contains("InputMonth input=\"12\"", clamped);
@@ -36,7 +44,8 @@ public class StartTest
 			app.Send("type " + Age + "Birthdate/InputMonth 2", "type " + Age + "Birthdate/InputYear 1980", "click " + Age + "ButtonValid");
 			Assert.Contains(Error + "\"P l e a s e", app.Screen());
 
-			app.Send("type " + Age + "Birthdate/InputDay 1", "type " + Age + "Birthdate/InputYear 2020", "click " + Age + "ButtonValid");
+			DateTime eighteen = DateTime.Today.AddYears(-18);
+			app.Send(Birthdate(eighteen.AddDays(1))).Send("click " + Age + "ButtonValid");
 			Assert.Contains(Error + "\"S o r r y", app.Screen());
 
 			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 670", "wait 1", "click " + Age + "SelectList/ButtonValid",
@@ -45,8 +54,8 @@ public class StartTest
 			Assert.Contains("ButtonCountry/Text \"Saudi Arabia\"", banned);
 			Assert.Contains(Error + "\"S o r r y", banned);
 
-			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonValid",
-				"click " + Age + "ButtonValid");
+			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonValid")
+				.Send(Birthdate(eighteen)).Send("click " + Age + "ButtonValid");
 			string home = app.Home();
 			Assert.Contains("OnPageChange : Preload", app.Output);
 			Assert.Contains("Media(Clone)#1/Content/Title1 \"I n t o   t h e   F o r e s t\"", home);

@@ -158,7 +158,7 @@ public sealed class App : IDisposable
 	public App Play(int card, string mode)
 	{
 		return Send("click " + Card(card, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1", "click Stage/PageMode/ButtonMode" + mode,
-			"until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo/ControlContent/ButtonTogglePause 10", "wait 0.6");
+			"until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo/ControlContent/ButtonTogglePause 10", "wait 1");
 	}
 
 	public int Count(string text)

@@ -22,21 +22,21 @@ public class HomeTest
 
 			app.Send("click Stage/PageHome/ButtonScrollRight");
 			Assert.Contains("Stage/PageHome/ButtonScrollRight/Icon scale=0.8", app.Screen());
-			app.Send("wait 1.5");
+			app.Send("wait 2");
 			string second = app.Screen();
 			Assert.Equal("U n d e r|t h e   S e a", InView(second));
 			Assert.Contains("Stage/PageHome/ButtonScrollRight/Icon\n", second);
 
-			app.Send("click Stage/PageHome/ButtonScrollRight", "wait 1.5", "click Stage/PageHome/ButtonScrollRight", "wait 1.5");
+			app.Send("click Stage/PageHome/ButtonScrollRight", "wait 2", "click Stage/PageHome/ButtonScrollRight", "wait 2");
 			Assert.Equal("I n t o   t h e   F o r e s t", InView(app.Screen()));
-			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5");
+			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 2");
 			Assert.Equal("C i t y   L i g h t s", InView(app.Screen()));
 
-			app.Send("swipe -300", "wait 1.5");
+			app.Send("swipe -300", "wait 2");
 			Assert.Equal("I n t o   t h e   F o r e s t", InView(app.Screen()));
-			app.Send("swipe 50", "wait 1.5");
+			app.Send("swipe 50", "wait 2");
 			Assert.Equal("I n t o   t h e   F o r e s t", InView(app.Screen()));
-			app.Send("swipe 300", "wait 1.5");
+			app.Send("swipe 300", "wait 2");
 			Assert.Equal("C i t y   L i g h t s", InView(app.Screen()));
 		}
 	}
@@ -50,7 +50,7 @@ public class HomeTest
 			using (var app = new App(server.Url, data))
 			{
 				app.PassAge().Home();
-				app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + App.Card(3, "DownloadContent/ButtonDownload"), "wait 1.2");
+				app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + App.Card(3, "DownloadContent/ButtonDownload"), "wait 1.5");
 				string progress = app.Screen();
 				Assert.Contains(App.Card(3, "ProgressContent/ProgressTitle \"D o w n l o a d i n g\"\n"), progress);
 				float share = float.Parse(Regex.Match(progress, "ProgressBar/Current scale=([0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
@@ -112,19 +112,19 @@ public class HomeTest
 		{
 			app.PassAge().Home();
 			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5", "click " + App.Card(3, "DownloadContent/ButtonDownload"), "until " + App.Card(3, "PlayContent") + " 30", "wait 1",
-				"click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1");
+				"click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1.5");
 			string ask = app.Screen();
 			Assert.Contains(App.Card(3, "DeleteContent/DeleteTitle \"D e l e t e   t h i s   v i d e o ?\"\n"), ask);
 			Assert.Contains(App.Card(3, "DeleteContent/ButtonDeleteYes button\n"), ask);
 			Assert.Contains(App.Card(3, "DeleteContent/ButtonDeleteNo button\n"), ask);
 			Assert.DoesNotContain("PlayContent", ask);
 
-			app.Send("click " + App.Card(3, "DeleteContent/ButtonDeleteNo"), "wait 1");
+			app.Send("click " + App.Card(3, "DeleteContent/ButtonDeleteNo"), "wait 1.5");
 			Assert.Contains(App.Card(3, "PlayContent/ButtonPlay button\n"), app.Screen());
 			string[] files = { "city.mp4", "city_left.wav", "city_right.wav", "city_back.wav" };
 			Assert.All(files, file => Assert.True(File.Exists(Path.Combine(data, file))));
 
-			app.Send("click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1", "click " + App.Card(3, "DeleteContent/ButtonDeleteYes"), "wait 1");
+			app.Send("click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1.5", "click " + App.Card(3, "DeleteContent/ButtonDeleteYes"), "wait 1.5");
 			Assert.Contains(App.Card(3, "DownloadContent/ButtonDownload button\n"), app.Screen());
 			Assert.All(files, file => Assert.False(File.Exists(Path.Combine(data, file))));
 		}

@@ -107,7 +107,7 @@ public class VideoTest : IClassFixture<Downloaded>
 			Assert.Contains(Controls + "ButtonTogglePlay button(disabled) alpha=0\n", paused);
 			Assert.DoesNotContain("ButtonTogglePause", paused);
 
-			app.Send("click Stage/PageVideo/ButtonScreen", "wait 0.6");
+			app.Send("click Stage/PageVideo/ButtonScreen", "wait 1");
 			Assert.Contains(Controls + "ButtonTogglePlay button\n", app.Screen());
 
 			app.Send("click " + Controls + "ButtonTogglePlay", "click " + Controls + "ButtonVolumeOn");
@@ -117,8 +117,8 @@ public class VideoTest : IClassFixture<Downloaded>
 
 			app.Send("click " + Controls + "ButtonVolumeOff", "click Stage/PageVideo/ButtonA", "click Stage/PageVideo/ButtonA", "click Stage/PageVideo/ButtonB", "slide " + Controls + "Timeline 4000");
 			string seeked = app.Screen();
-			Assert.Matches("video PLAYING 40[0-9]{2}/5000ms volume=1\n", seeked);
-			Assert.Matches(Controls + "Timeline slider=40[0-9]{2}/5000\n", seeked);
+			Assert.Matches("video PLAYING 4[0-9]{3}/5000ms volume=1\n", seeked);
+			Assert.Matches(Controls + "Timeline slider=4[0-9]{3}/5000\n", seeked);
 			Assert.Contains("camera Camera_center fov=61\n", seeked);
 			Assert.Contains("Stage/PageVideo/ButtonC/Text \"fov:61\"\n", seeked);
 

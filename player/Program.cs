@@ -1,5 +1,5 @@
-// The player: does Unity's player's part for the app's scripts. It builds the scene, runs about 60
-// frames a second, and applies one typed command a line between frames.
+// The player: does Unity's player's part for the app's scripts. It builds the scene, runs its first
+// frame, then about 60 frames a second, and applies one typed command a line between frames.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,6 +29,7 @@ public static class Program
 		}
 		Directory.CreateDirectory(Application.persistentDataPath ?? (Application.persistentDataPath = Path.GetFullPath("data")));
 		Scene.Build();
+		Engine.Frame();
 
 		var lines = new BlockingCollection<string>();
 		new Thread(() =>

@@ -499,16 +499,13 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		private byte[] _data;
-
 		public Texture2D(int width, int height)
 		{
 		}
 
-		/// <summary>Keeps the file; true for a PNG.</summary>
+		/// <summary>Nothing is drawn: true for a PNG.</summary>
 		public bool LoadImage(byte[] data)
 		{
-			_data = data;
 			return data.Length > 8 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
 		}
 	}

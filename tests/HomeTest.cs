@@ -6,6 +6,8 @@ using Xunit;
 
 public class HomeTest
 {
+	private static readonly string[] CityFiles = { "city.mp4", "city_left.wav", "city_right.wav", "city_back.wav" };
+
 	/// <summary>The titles of the card in view: those that are fully shown.</summary>
 	private static string InView(string screen)
 	{
@@ -61,7 +63,7 @@ public class HomeTest
 				Assert.Contains(App.Card(3, "PlayContent/ButtonPlay button\n"), done);
 				Assert.Contains(App.Card(3, "PlayContent/ButtonDelete button\n"), done);
 				Assert.DoesNotContain("ProgressContent", done);
-				foreach (string file in new[] { "city.mp4", "city_left.wav", "city_right.wav", "city_back.wav" })
+				foreach (string file in CityFiles)
 				{
 					Assert.Equal(File.ReadAllBytes(Path.Combine(server.Folder, file)), File.ReadAllBytes(Path.Combine(data, file)));
 				}
@@ -121,12 +123,11 @@ public class HomeTest
 
 			app.Send("click " + App.Card(3, "DeleteContent/ButtonDeleteNo"), "wait 1.5");
 			Assert.Contains(App.Card(3, "PlayContent/ButtonPlay button\n"), app.Screen());
-			string[] files = { "city.mp4", "city_left.wav", "city_right.wav", "city_back.wav" };
-			Assert.All(files, file => Assert.True(File.Exists(Path.Combine(data, file))));
+			Assert.All(CityFiles, file => Assert.True(File.Exists(Path.Combine(data, file))));
 
 			app.Send("click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1.5", "click " + App.Card(3, "DeleteContent/ButtonDeleteYes"), "wait 1.5");
 			Assert.Contains(App.Card(3, "DownloadContent/ButtonDownload button\n"), app.Screen());
-			Assert.All(files, file => Assert.False(File.Exists(Path.Combine(data, file))));
+			Assert.All(CityFiles, file => Assert.False(File.Exists(Path.Combine(data, file))));
 		}
 	}
 

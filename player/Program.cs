@@ -30,6 +30,7 @@ public static class Program
 		Directory.CreateDirectory(Application.persistentDataPath ?? (Application.persistentDataPath = Path.GetFullPath("data")));
 		Scene.Build();
 		Engine.Frame();
+		Pushwoosh.Instance.Register();
 
 		var lines = new BlockingCollection<string>();
 		new Thread(() =>

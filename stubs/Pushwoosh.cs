@@ -1,5 +1,5 @@
-// Stand-in for the Pushwoosh push notification plug-in: no push service is reached; the player's
-// push command delivers a notification.
+// Stand-in for the Pushwoosh push notification plug-in: no push service is reached, so the
+// registration that the player starts always fails; the player's push command delivers a notification.
 using System;
 
 public class Pushwoosh
@@ -9,6 +9,11 @@ public class Pushwoosh
 	public event Action<string> OnRegisteredForPushNotifications;
 	public event Action<string> OnFailedToRegisteredForPushNotifications;
 	public event Action<string> OnPushNotificationsReceived;
+
+	public void Register()
+	{
+		if (OnFailedToRegisteredForPushNotifications != null) OnFailedToRegisteredForPushNotifications("no push service is reachable");
+	}
 
 	public void Deliver(string payload)
 	{

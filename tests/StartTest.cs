@@ -126,6 +126,7 @@ public class StartTest
 		using (var app = new App("http://127.0.0.1:9/", MediaServer.Temp()))
 		{
 			app.Send("until Stage/PageAge 30", "push hello");
+			app.Until("Error ocurred while registering to push notifications: \nno push service is reachable");
 			app.Until("Received push notificaiton: \nhello");
 		}
 	}

@@ -28,8 +28,7 @@ namespace Quatelix
 
 		public bool HasField(string name)
 		{
-			JsonElement value;
-			return _element.ValueKind == JsonValueKind.Object && _element.TryGetProperty(name, out value);
+			return GetField(name) != null;
 		}
 
 		/// <summary>

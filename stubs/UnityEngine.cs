@@ -25,9 +25,7 @@ namespace UnityEngine
 			float now = (float)_clock.Elapsed.TotalSeconds;
 			Time.deltaTime = now - Time.time;
 			Time.time = now;
-			var behaviours = new List<MonoBehaviour>();
-			foreach (GameObject root in roots.ToArray()) Collect(root, behaviours);
-			foreach (MonoBehaviour behaviour in behaviours)
+			foreach (MonoBehaviour behaviour in roots.ToArray().SelectMany(root => root.GetComponentsInChildren<MonoBehaviour>()).ToArray())
 			{
 				if (!behaviour.enabled || !behaviour.gameObject.activeInHierarchy) continue;
 				if (!behaviour.started)
@@ -40,13 +38,6 @@ namespace UnityEngine
 			iTween.Tick(Time.deltaTime);
 			UI.Graphic.Tick(Time.deltaTime);
 			Input.EndFrame();
-		}
-
-		private static void Collect(GameObject gameObject, List<MonoBehaviour> behaviours)
-		{
-			if (!gameObject.activeSelf) return;
-			behaviours.AddRange(gameObject.components.OfType<MonoBehaviour>());
-			foreach (Transform child in gameObject.transform.children.ToArray()) Collect(child.gameObject, behaviours);
 		}
 
 		/// <summary>Calls the named method, private or on a base class, with or without the arg as it takes it; errors are logged as Unity does.</summary>

@@ -11,7 +11,7 @@ using System.Threading;
 public sealed class MediaServer : IDisposable
 {
 	private Process _process;
-	public readonly string Folder = Temp();
+	public readonly string Folder;
 	public readonly int Port;
 
 	// http.server that sends 1 KiB every 50 ms, so that a download takes a few seconds.
@@ -29,7 +29,7 @@ public sealed class MediaServer : IDisposable
 		_slow = slow;
 		string source = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(source, "stubs/media"))) source = Path.GetDirectoryName(source);
-		foreach (string file in Directory.GetFiles(Path.Combine(source, "stubs/media"))) File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+		Folder = Temp(Path.Combine(source, "stubs/media"));
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -39,10 +39,12 @@ public sealed class MediaServer : IDisposable
 
 	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 
-	public static string Temp()
+	/// <summary>A new folder, with a copy of the files of copyOf if given.</summary>
+	public static string Temp(string copyOf = null)
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "quatelix-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
+		if (copyOf != null) foreach (string file in Directory.GetFiles(copyOf)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
 		return folder;
 	}
 
@@ -154,11 +156,22 @@ public sealed class App : IDisposable
 		return "Stage/PageHome/ScrollContent/Media(Clone)#" + number + "/Content/" + path;
 	}
 
+	/// <summary>From the home page, downloads the card and waits for its play button.</summary>
+	public App Download(int card)
+	{
+		return Send("click " + Card(card, "DownloadContent/ButtonDownload"), "until " + Card(card, "PlayContent") + " 30");
+	}
+
+	/// <summary>From the home page, opens the card's mode page.</summary>
+	public App Mode(int card)
+	{
+		return Send("click " + Card(card, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1");
+	}
+
 	/// <summary>From the home page, plays the card in the mode, past the tutorial, and waits for the controls.</summary>
 	public App Play(int card, string mode)
 	{
-		return Send("click " + Card(card, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1", "click Stage/PageMode/ButtonMode" + mode,
-			"until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo/ControlContent/ButtonTogglePause 10", "wait 1");
+		return Mode(card).Send("click Stage/PageMode/ButtonMode" + mode, "until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo/ControlContent/ButtonTogglePause 10", "wait 1");
 	}
 
 	public int Count(string text)
@@ -191,8 +204,7 @@ public sealed class Downloaded : IDisposable
 		using (var app = new App(Server.Url, _data))
 		{
 			app.PassAge().Home();
-			app.Send("click " + App.Card(1, "DownloadContent/ButtonDownload"), "until " + App.Card(1, "PlayContent") + " 30", "click Stage/PageHome/ButtonScrollLeft", "wait 1.5",
-				"click " + App.Card(3, "DownloadContent/ButtonDownload"), "until " + App.Card(3, "PlayContent") + " 30");
+			app.Download(1).Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5").Download(3);
 			app.Screen();
 		}
 	}
@@ -200,9 +212,7 @@ public sealed class Downloaded : IDisposable
 	/// <summary>Starts on a copy of the data folder and waits for the home page.</summary>
 	public App Start()
 	{
-		string data = MediaServer.Temp();
-		foreach (string file in Directory.GetFiles(_data)) File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-		var app = new App(Server.Url, data);
+		var app = new App(Server.Url, MediaServer.Temp(_data));
 		app.Home();
 		return app;
 	}

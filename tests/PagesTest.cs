@@ -14,7 +14,7 @@ public class PagesTest : IClassFixture<Downloaded>
 	{
 		using (var app = _downloaded.Start())
 		{
-			app.Send("click " + App.Card(1, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1");
+			app.Mode(1);
 			Assert.Contains("Stage/PageMode/ButtonModeCardboard/Text2 \"P u t   y o u r   p h o n e   i n   a   h e a d s e t\"", app.Screen());
 
 			app.Send("click Stage/PageMode/ButtonModeCardboard", "until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonSkip", "until Stage/PageVideo 10", "wait 0.5");
@@ -25,7 +25,7 @@ public class PagesTest : IClassFixture<Downloaded>
 
 			app.Send("click Stage/PageVideo/ButtonClose");
 			app.Home();
-			app.Send("click " + App.Card(1, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1", "click Stage/PageMode/ButtonClose");
+			app.Mode(1).Send("click Stage/PageMode/ButtonClose");
 			Assert.Contains("Stage/PageHome/ScrollContent", app.Home());
 			Assert.Equal(2, app.Count("intro start PageMode"));
 			Assert.Equal(2, app.Count("outro start PageMode"));
@@ -37,7 +37,7 @@ public class PagesTest : IClassFixture<Downloaded>
 	{
 		using (var app = _downloaded.Start())
 		{
-			app.Send("click " + App.Card(1, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1", "click Stage/PageMode/ButtonModeNormal", "until Stage/PageTutorial 10", "wait 1");
+			app.Mode(1).Send("click Stage/PageMode/ButtonModeNormal", "until Stage/PageTutorial 10", "wait 1");
 			string first = app.Screen();
 			Assert.Contains("Tuto(Clone)#3/Text1 \"H o l d   y o u r   p h o n e\"\n", first);
 			Assert.DoesNotContain("Tuto(Clone)#1", first);
@@ -52,8 +52,7 @@ public class PagesTest : IClassFixture<Downloaded>
 			app.Send("until Stage/PageVideo 4.5", "click Stage/PageVideo/ButtonClose");
 			app.Home();
 			Assert.DoesNotContain("until Stage/PageVideo 4.5: timed out", app.Output);
-			app.Send("click " + App.Card(1, "PlayContent/ButtonPlay"), "until Stage/PageMode 10", "wait 1", "click Stage/PageMode/ButtonModeNormal", "until Stage/PageTutorial 10", "wait 1",
-				"click Stage/PageTutorial/ButtonClose");
+			app.Mode(1).Send("click Stage/PageMode/ButtonModeNormal", "until Stage/PageTutorial 10", "wait 1", "click Stage/PageTutorial/ButtonClose");
 			app.Home();
 			Assert.Equal(2, app.Count("intro start PageTutorial"));
 			Assert.Equal(1, app.Count("OnPageChange : Video"));

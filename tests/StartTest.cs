@@ -12,13 +12,19 @@ public class StartTest
 		return new[] { "type " + Age + "Birthdate/InputDay " + date.Day, "type " + Age + "Birthdate/InputMonth " + date.Month, "type " + Age + "Birthdate/InputYear " + date.Year };
 	}
 
+	/// <summary>Opens the country list and scrolls it to the offset.</summary>
+	private static string[] Countries(int offset)
+	{
+		return new[] { "click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect " + offset, "wait 1" };
+	}
+
 	[Fact]
 	public void FirstLaunchAsksTheAgeAndLetsOnlyAnAdultOfAnAllowedCountryIn()
 	{
 		using (var server = new MediaServer())
 		using (var app = new App(server.Url, MediaServer.Temp()))
 		{
-			app.Send("until Stage/PageAge 30", "wait 1", "click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 130", "wait 1");
+			app.Send("until Stage/PageAge 30", "wait 1").Send(Countries(130));
 			string list = app.Screen();
 			Assert.Contains("\"JAPAN\"", list);
 			Assert.Contains("ButtonCountry/Text \"United Kingdom\"", list);
@@ -31,11 +37,10 @@ public class StartTest
 			app.Send("type " + Age + "Birthdate/InputYear " + (DateTime.Today.Year - 19), "click " + Age + "ButtonValid");
 			Assert.Contains(Error + "\"S o r r y", app.Screen());
 
-			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonClose");
+			app.Send(Countries(10)).Send("click " + Age + "SelectList/ButtonClose");
 			Assert.Contains("ButtonCountry/Text \"Japan\"", app.Screen());
 
-			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonValid",
-				"type " + Age + "Birthdate/InputYear", "type " + Age + "Birthdate/InputDay 45", "type " + Age + "Birthdate/InputMonth 13", "click " + Age + "ButtonValid");
+			app.Send(Countries(10)).Send("click " + Age + "SelectList/ButtonValid", "type " + Age + "Birthdate/InputYear", "type " + Age + "Birthdate/InputDay 45", "type " + Age + "Birthdate/InputMonth 13", "click " + Age + "ButtonValid");
 			string clamped = app.Screen();
 			Assert.Contains("InputDay input=\"31\"", clamped);
 			Assert.Contains("InputMonth input=\"12\"", clamped);
@@ -48,14 +53,12 @@ public class StartTest
 			app.Send(Birthdate(eighteen.AddDays(1))).Send("click " + Age + "ButtonValid");
 			Assert.Contains(Error + "\"S o r r y", app.Screen());
 
-			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 670", "wait 1", "click " + Age + "SelectList/ButtonValid",
-				"type " + Age + "Birthdate/InputYear 1950", "click " + Age + "ButtonValid");
+			app.Send(Countries(670)).Send("click " + Age + "SelectList/ButtonValid", "type " + Age + "Birthdate/InputYear 1950", "click " + Age + "ButtonValid");
 			string banned = app.Screen();
 			Assert.Contains("ButtonCountry/Text \"Saudi Arabia\"", banned);
 			Assert.Contains(Error + "\"S o r r y", banned);
 
-			app.Send("click " + Age + "ButtonCountry", "wait 0.3", "drag " + Age + "SelectList/ScrollRect 10", "wait 1", "click " + Age + "SelectList/ButtonValid")
-				.Send(Birthdate(eighteen)).Send("click " + Age + "ButtonValid");
+			app.Send(Countries(10)).Send("click " + Age + "SelectList/ButtonValid").Send(Birthdate(eighteen)).Send("click " + Age + "ButtonValid");
 			string home = app.Home();
 			Assert.Contains("OnPageChange : Preload", app.Output);
 			Assert.Contains("Media(Clone)#1/Content/Title1 \"I n t o   t h e   F o r e s t\"", home);

@@ -146,6 +146,8 @@ public static class Program
 					}
 					yield return null;
 				}
+				// A touch comes after the frame that first shows the object, so its Start has run.
+				yield return null;
 				break;
 			case "screen":
 				PrintScreen();

@@ -52,7 +52,10 @@ namespace Quatelix
 					str = str.Remove (characterLimit);
 				}
 
-				int dayToCheck = Int32.Parse (str);
+				int dayToCheck;
+				if (!Int32.TryParse (str, out dayToCheck)) {
+					return;
+				}
 				dayToCheck = Mathf.Clamp(dayToCheck, min, max);
 
 				input.text = dayToCheck.ToString();

@@ -270,11 +270,17 @@ namespace Quatelix
 				Debug.Log ("load success !");
 				// Files are written only when every loader succeeded.
 				System.IO.File.WriteAllBytes (_mediaModel.videoLocalPath, _videoLoader.bytes);
+				_videoLoader.Dispose ();
+				_videoLoader = null;
 
 				if (_mediaModel.isAudio3D) {
 					System.IO.File.WriteAllBytes (_mediaModel.audioLeftLocalPath, _audioLeftLoader.bytes);
 					System.IO.File.WriteAllBytes (_mediaModel.audioRightLocalPath, _audioRightLoader.bytes);
 					System.IO.File.WriteAllBytes (_mediaModel.audioBackLocalPath, _audioBackLoader.bytes);
+					_audioLeftLoader.Dispose ();
+					_audioRightLoader.Dispose ();
+					_audioBackLoader.Dispose ();
+					_audioLeftLoader = _audioRightLoader = _audioBackLoader = null;
 				}
 
 				_SetContent (2);
@@ -296,19 +302,19 @@ namespace Quatelix
 				Debug.Log ("load error video : " + _audioBackLoader.error);
 			}
 
-			if (_videoLoader != null && _videoLoader.error == null) {
+			if (_videoLoader != null) {
 				_videoLoader.Dispose ();
 				_videoLoader = null;
 			}
-			if (_audioLeftLoader != null && _audioLeftLoader.error == null) {
+			if (_audioLeftLoader != null) {
 				_audioLeftLoader.Dispose ();
 				_audioLeftLoader = null;
 			}
-			if (_audioRightLoader != null && _audioRightLoader.error == null) {
+			if (_audioRightLoader != null) {
 				_audioRightLoader.Dispose ();
 				_audioRightLoader = null;
 			}
-			if (_audioBackLoader != null && _audioBackLoader.error == null) {
+			if (_audioBackLoader != null) {
 				_audioBackLoader.Dispose ();
 				_audioBackLoader = null;
 			}

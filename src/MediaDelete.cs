@@ -52,6 +52,7 @@ namespace Quatelix
 		public void Show(float delay=0)
 		{
 			this.gameObject.SetActive (true);
+			interactable (false);
 
 			_deleteTitle.canvasRenderer.SetAlpha (0);
 			_buttonDeleteYesBack.canvasRenderer.SetAlpha (0);

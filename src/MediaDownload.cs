@@ -42,6 +42,7 @@ namespace Quatelix
 		public void Show(float delay=0)
 		{
 			this.gameObject.SetActive (true);
+			interactable (false);
 
 			_buttonDownloadText.canvasRenderer.SetAlpha (0);
 			_buttonDownloadBack.canvasRenderer.SetAlpha (0);

@@ -64,6 +64,7 @@ namespace Quatelix
 		{
 			// show
 			gameObject.SetActive(true);
+			interactable(false);
 
 			// button play
 			_buttonPlayBack.canvasRenderer.SetAlpha(0f);

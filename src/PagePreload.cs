@@ -144,7 +144,7 @@ namespace Quatelix
 			else 
 			{
 				Debug.Log ("load error : " + _jsonLoader.error);
-				if (_jsonLoader != null && _jsonLoader.error == null) 
+				if (_jsonLoader != null) 
 				{
 					_jsonLoader.Dispose();
 					_jsonLoader = null;

@@ -102,7 +102,7 @@ namespace Quatelix
 			_buttonVolumeOn.onClick.AddListener(_OnVolume);
 			_buttonVolumeOff = _controlContent.transform.Find("ButtonVolumeOff").GetComponent<Button>();
 			Text textVolumeOff = _buttonVolumeOff.transform.Find("Text").GetComponent<Text>();
-			textVolumeOff.text = UtilLocalization.AddSpaces(Config.instance.GetText("PageVideoSoundOff"));
+			textVolumeOff.text = UtilLocalization.AddSpaces(Config.instance.GetText("pageVideoSoundOff"));
 			_buttonVolumeOff.onClick.AddListener(_OnVolume);
 			_timeline = _controlContent.transform.Find("Timeline").GetComponent<Slider>();
 			_timeline.onValueChanged.AddListener(_onTimelineChange);

@@ -125,10 +125,10 @@ namespace Quatelix
 
         private int _GetValueByScrollPos(float pos)
         {
-            // Floor maps 349 to 3. The result is not clamped: a content y below 0 gives a negative
+            // Floor maps 349 to 3. Content scrolled past either end gives the first or the last
             // index.
             int index = (int)Mathf.Floor(pos / _itemDefaultHeight);
-            return index;
+            return Mathf.Clamp(index, 0, _list.Length - 1);
         }
 
         public void Show()

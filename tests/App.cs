@@ -156,10 +156,10 @@ public sealed class App : IDisposable
 		return "Stage/PageHome/ScrollContent/Media(Clone)#" + number + "/Content/" + path;
 	}
 
-	/// <summary>From the home page, downloads the card and waits for its play button.</summary>
+	/// <summary>From the home page, downloads the card and waits until its play button takes touches.</summary>
 	public App Download(int card)
 	{
-		return Send("click " + Card(card, "DownloadContent/ButtonDownload"), "until " + Card(card, "PlayContent") + " 30");
+		return Send("click " + Card(card, "DownloadContent/ButtonDownload"), "until " + Card(card, "PlayContent") + " 30", "wait 1");
 	}
 
 	/// <summary>From the home page, opens the card's mode page.</summary>

@@ -39,6 +39,8 @@ public class StartTest
 
 			app.Send(Countries(10)).Send("click " + Age + "SelectList/ButtonClose");
 			Assert.Contains("ButtonCountry/Text \"Japan\"", app.Screen());
+			app.Send(Countries(-200)).Send("click " + Age + "SelectList/ButtonValid");
+			Assert.Contains("ButtonCountry/Text \"United Kingdom\"", app.Screen());
 
 			app.Send(Countries(10)).Send("click " + Age + "SelectList/ButtonValid", "type " + Age + "Birthdate/InputYear", "type " + Age + "Birthdate/InputDay 45", "type " + Age + "Birthdate/InputMonth 13", "click " + Age + "ButtonValid");
 			string clamped = app.Screen();

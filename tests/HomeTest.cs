@@ -99,7 +99,7 @@ public class HomeTest
 			Assert.False(File.Exists(Path.Combine(data, "forest.mp4")));
 
 			server.Start();
-			app.Download(1).Send("wait 1");
+			app.Download(1);
 			Assert.Contains(App.Card(1, "PlayContent/ButtonPlay button\n"), app.Screen());
 			Assert.True(File.Exists(Path.Combine(data, "forest.mp4")));
 		}
@@ -113,7 +113,7 @@ public class HomeTest
 		using (var app = new App(server.Url, data))
 		{
 			app.PassAge().Home();
-			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5").Download(3).Send("wait 1", "click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1.5");
+			app.Send("click Stage/PageHome/ButtonScrollLeft", "wait 1.5").Download(3).Send("click " + App.Card(3, "PlayContent/ButtonDelete"), "wait 1.5");
 			string ask = app.Screen();
 			Assert.Contains(App.Card(3, "DeleteContent/DeleteTitle \"D e l e t e   t h i s   v i d e o ?\"\n"), ask);
 			Assert.Contains(App.Card(3, "DeleteContent/ButtonDeleteYes button\n"), ask);
@@ -147,7 +147,7 @@ public class HomeTest
 			using (var app = new App(server.Url, data))
 			{
 				app.Home();
-				app.Send("click Stage/PageHome/ButtonScrollRight", "wait 1.5").Download(2).Send("wait 1").Play(2, "Normal");
+				app.Send("click Stage/PageHome/ButtonScrollRight", "wait 1.5").Download(2).Play(2, "Normal");
 				Assert.Contains("camera Camera_center fov=70\n", app.Screen());
 			}
 		}

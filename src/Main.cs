@@ -23,8 +23,8 @@ namespace Quatelix
 		{
 			Config.instance.Init();
 
-			// -1 is SleepTimeout.NeverSleep, so the screen stays on while videos play or download.
-			Screen.sleepTimeout = -1;
+			// The screen stays on while videos play or download.
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 			// get stage of fill all
 			_stage = GameObject.Find ("Stage");

@@ -58,11 +58,11 @@ namespace Quatelix
 			// manage if it's a first time
 			int isFirstTime = PlayerPrefs.GetInt ("ageValid");
 			// GetInt returns 0 for a missing key, so a first launch, or a launch with no saved
-			// locale, opens page 0.
+			// locale, opens the Age page.
 			if(isFirstTime == 1 && PlayerPrefs.HasKey("localeCode")){
-				OnPageChange(1);
+				OnPageChange((int)Pages.Preload);
 			}else{
-				OnPageChange(0);
+				OnPageChange((int)Pages.Age);
 			}
 		}
 

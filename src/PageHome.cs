@@ -292,7 +292,7 @@ namespace Quatelix
 		private void _OnMediaPlayed(ModelMedia mediaModel)
 		{
 			Config.instance.userMediaModel = mediaModel;
-			ChangePage(4);
+			ChangePage((int)Pages.Mode);
 		}
 
 		private void _OnScrollLeft()
@@ -311,7 +311,7 @@ namespace Quatelix
 
 		private void _OnShare()
 		{
-			ChangePage(3);
+			ChangePage((int)Pages.Share);
 		}
     }
 } 

@@ -88,7 +88,7 @@ namespace Quatelix
 		{
 			FadeTo (_buttonClose.gameObject, 0, 0.25f);
 
-			ChangePage(2);
+			ChangePage((int)Pages.Home);
 		}
 
 		public void _OnModeCardboard()
@@ -108,7 +108,7 @@ namespace Quatelix
 		private void _selectMode(int mode)
 		{
 			Config.instance.userMode = mode;
-			ChangePage (5);
+			ChangePage ((int)Pages.Tutorial);
 		}
     }
 } 

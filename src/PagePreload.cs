@@ -159,7 +159,7 @@ namespace Quatelix
 					JSONObject mediaJSON = new JSONObject(strLocal);
 					_parseData(mediaJSON);
 					
-					ChangePage(2);
+					ChangePage((int)Pages.Home);
 				}
 				else
 				{
@@ -195,7 +195,7 @@ namespace Quatelix
 			{
 				_parseData (mediaJSONLocal);
 				
-				ChangePage (2);
+				ChangePage ((int)Pages.Home);
 			}
 		}
 
@@ -247,7 +247,7 @@ namespace Quatelix
 				n++;
 			}
 			
-			ChangePage(2);
+			ChangePage((int)Pages.Home);
 		}
     }
 } 

@@ -138,12 +138,12 @@ namespace Quatelix
 		{
 			FadeTo (_buttonClose.gameObject, 0, 0.25f);
 
-			ChangePage (2);
+			ChangePage ((int)Pages.Home);
 		}
 
 		private void _OnReplay()
 		{
-			ChangePage (6);
+			ChangePage ((int)Pages.Video);
 		}
 
 		private void _OnShareFacebook()

@@ -123,7 +123,7 @@ namespace Quatelix
 		}
 		
 		private void _OnClose(){
-			ChangePage(2);
+			ChangePage((int)Pages.Home);
 		}
 		
 		private void _OnShareFacebook(){

@@ -106,18 +106,18 @@ namespace Quatelix
 			if(_currentTutoIndex<_tutos.Length){
 				_PlayTuto();
 			}else{
-				// Page 6 follows the last step; Skip goes to the same page.
-				ChangePage(6);
+				// The Video page follows the last step; Skip goes to the same page.
+				ChangePage((int)Pages.Video);
 			}
 		}
 		
 		private void _OnClose(){
 			FadeTo(_buttonClose.gameObject, 0f, 0.25f, 0f);
-			ChangePage(2);
+			ChangePage((int)Pages.Home);
 		}
 		
 		private void _OnSkip(){
-			ChangePage(6);
+			ChangePage((int)Pages.Video);
 		}
 	}
 }

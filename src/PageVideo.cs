@@ -414,7 +414,7 @@ namespace Quatelix
 		}
 		
 		private void _OnVideoEnd(){
-			ChangePage(7);
+			ChangePage((int)Pages.Replay);
 		}
 		
 		private void _OnScreen(){
@@ -423,7 +423,7 @@ namespace Quatelix
 		
 		private void _OnClose(){
 			FadeTo(_buttonClose.gameObject, 0f, 0.25f, 0f);
-			ChangePage(2);
+			ChangePage((int)Pages.Home);
 		}
 		
 		private void _onTimelineChange(float timelineValue){

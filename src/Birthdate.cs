@@ -52,13 +52,13 @@ namespace Quatelix
 					str = str.Remove (characterLimit);
 				}
 
-				int dayToCheck;
-				if (!Int32.TryParse (str, out dayToCheck)) {
+				int number;
+				if (!Int32.TryParse (str, out number)) {
 					return;
 				}
-				dayToCheck = Mathf.Clamp(dayToCheck, min, max);
+				number = Mathf.Clamp(number, min, max);
 
-				input.text = dayToCheck.ToString();
+				input.text = number.ToString();
 			}
 		}
 

@@ -56,10 +56,10 @@ namespace Quatelix
 			}
 
 			// manage if it's a first time
-			int isFirstTime = PlayerPrefs.GetInt ("ageValid");
+			int isAgeValid = PlayerPrefs.GetInt ("ageValid");
 			// GetInt returns 0 for a missing key, so a first launch, or a launch with no saved
 			// locale, opens the Age page.
-			if(isFirstTime == 1 && PlayerPrefs.HasKey("localeCode")){
+			if(isAgeValid == 1 && PlayerPrefs.HasKey("localeCode")){
 				OnPageChange((int)Pages.Preload);
 			}else{
 				OnPageChange((int)Pages.Age);

@@ -60,15 +60,15 @@ namespace Quatelix
             _isSoundEnable = value;
 
             // Disabling outputs 0 but keeps _volume for re-enabling.
-            float n = _isSoundEnable == true ? _volume : 0;
+            float volume = _isSoundEnable == true ? _volume : 0;
 
             if (_audioSource != null)
             {
-                _audioSource.volume = n;
+                _audioSource.volume = volume;
             }
             else
             {
-                _mediaPlayer.SetVolume(n);
+                _mediaPlayer.SetVolume(volume);
             }
 
         }
@@ -76,19 +76,19 @@ namespace Quatelix
         public bool IsReady()
         {
 
-            bool n = false;
+            bool isReady = false;
 
             if (_audioSource != null)
             {
                 // The AudioSource must have a clip assigned, since its loadState is read directly.
-                n = _audioSource.clip.loadState == UnityEngine.AudioDataLoadState.Loaded;
+                isReady = _audioSource.clip.loadState == UnityEngine.AudioDataLoadState.Loaded;
             }
             else
             {
-                n = _mediaPlayer.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY;
+                isReady = _mediaPlayer.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.READY;
             }
 
-            return n;
+            return isReady;
         }
 
     }

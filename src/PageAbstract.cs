@@ -161,7 +161,7 @@ namespace Quatelix
 
             // Only the first graphic's tween carries oncomplete, so the callback fires once rather
             // than once per graphic. All tweens share the same time and delay.
-            bool i = true;
+            bool isFirst = true;
 
             Graphic[] graphics = target.GetComponentsInChildren<Graphic>();
             foreach (Graphic graphic in graphics)
@@ -175,10 +175,10 @@ namespace Quatelix
                     "onstart", "FadeStart",
                     "onstarttarget", gameObject,
                         "onstartparams", new AnimationFadeItem(graphic, alpha, time),
-                    "oncomplete", i == true ? oncomplete : string.Empty,
+                    "oncomplete", isFirst == true ? oncomplete : string.Empty,
                     "oncompletetarget", gameObject
                 ));
-                i = false;
+                isFirst = false;
             }
 
         }

@@ -50,8 +50,8 @@ namespace Quatelix
 			// mediaModels must already be filled by the preload page; an empty list leaves _medias
 			// empty and Show would fail on the modulo.
 			int n = 0;
-			int l = Config.instance.mediaModels.Length;
-			_medias = new Media[l];
+			int mediaTotal = Config.instance.mediaModels.Length;
+			_medias = new Media[mediaTotal];
 			UnityEngine.Object refMedia = Resources.Load<UnityEngine.Object> ("Prefabs/Media");
 			foreach (ModelMedia mediaModel in Config.instance.mediaModels) {
 				GameObject media = UnityEngine.Object.Instantiate(refMedia) as GameObject;
@@ -151,19 +151,19 @@ namespace Quatelix
 							_isScrolling = false;
 							float refDistance1 = 0.1f * stageWidth;
 							float refDistance2 = 0.3f * stageWidth;
-							float distance3 = Input.mousePosition.x - _mousePositionStart.x;
+							float distance = Input.mousePosition.x - _mousePositionStart.x;
 							float refTime = 0.5f;
 							float time = Time.time - _mouseTimeStart;
 
 							// A flick counts as a page change past 10% of the stage width within
 							// half a second; a slow drag needs 30%. Otherwise the content snaps
 							// back to the same index.
-							if ((time < refTime && Mathf.Abs(distance3) > refDistance1) ||
-							    (time > refTime && Mathf.Abs(distance3) > refDistance2)) {
-								if (distance3 > 0) {
+							if ((time < refTime && Mathf.Abs(distance) > refDistance1) ||
+							    (time > refTime && Mathf.Abs(distance) > refDistance2)) {
+								if (distance > 0) {
 									_currentIndex -= 1;
 								}
-								else if (distance3 < 0) {
+								else if (distance < 0) {
 									_currentIndex += 1;
 								}
 							}

@@ -35,12 +35,12 @@ namespace Quatelix
 			//locale
 			ModelLocale localeModel = Config.instance.localeModels[0];
 			string localeCode = PlayerPrefs.GetString("localeCode");
-			int n1 = Config.instance.localeModels.Length;
-			for (int n2 = 0; n2 < n1; n2++) 
+			int localeTotal = Config.instance.localeModels.Length;
+			for (int i = 0; i < localeTotal; i++) 
 			{
-				if (Config.instance.localeModels[n2].code == localeCode)
+				if (Config.instance.localeModels[i].code == localeCode)
 				{
-					localeModel = Config.instance.localeModels[n2];
+					localeModel = Config.instance.localeModels[i];
 				}
 			}
 			Debug.Log ("Code: " + localeModel.code + ", Language: " + localeModel.language);

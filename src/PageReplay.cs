@@ -109,17 +109,17 @@ namespace Quatelix
 			if (isInit) 
 			{
 				int n1 = 0;
-				int n2 = 0;
+				int buttonShareCount = 0;
 				float width = 0;
 				foreach (Button buttonShare in _buttonShares) {
 					if (buttonShare != null) {
-						n2++;
+						buttonShareCount++;
 						width = buttonShare.GetComponent<RectTransform> ().rect.width;
 					}
 				}
 				// Visible buttons are centred with 1.2 widths between centres; three buttons of
 				// width 100 start at x = -120 and step by 120.
-				float x = (n2 > 1) ? -(n2 - 1) * width * 1.2f / 2 : 0;;
+				float x = (buttonShareCount > 1) ? -(buttonShareCount - 1) * width * 1.2f / 2 : 0;;
 				// Width is read from the last visible button, so all buttons are assumed equally
 				// wide.
 				float y = stageHeight * -0.04f;

@@ -259,8 +259,8 @@ namespace Quatelix
 						// being crossfaded; soundCompute takes the next sound on one side, or else
 						// the previous.
 						ModelSound soundPrevious = _GetSoundByAngle(cameraVideoAngle-soundHalfSize);
-						ModelSound soundLast = _GetSoundByAngle(cameraVideoAngle + soundHalfSize);
-						ModelSound soundCompute = soundCurrent.name!=soundLast.name ? soundLast : soundPrevious;
+						ModelSound soundNext = _GetSoundByAngle(cameraVideoAngle + soundHalfSize);
+						ModelSound soundCompute = soundCurrent.name!=soundNext.name ? soundNext : soundPrevious;
 						// Volume falls linearly from 1 at the sound's angle to 0 half a unit away;
 						// e.g. at 0.25 both front and left get 0.5 before easing.
 						var soundCurrentVolume = 1-Mathf.Abs(soundCurrent.angle - Mathf.Abs(cameraVideoAngle))*2;

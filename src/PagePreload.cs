@@ -133,7 +133,6 @@ namespace Quatelix
 				}
 				else
 				{
-					byte[] jsonBytes = _jsonLoader.bytes;
 					string jsonStr = Encoding.UTF8.GetString(_jsonLoader.bytes);
 					JSONObject mediaJSON = new JSONObject(jsonStr);
 					_parseData(mediaJSON);

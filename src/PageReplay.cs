@@ -108,7 +108,6 @@ namespace Quatelix
 
 			if (isInit) 
 			{
-				int n1 = 0;
 				int buttonShareCount = 0;
 				float width = 0;
 				foreach (Button buttonShare in _buttonShares) {
@@ -119,7 +118,7 @@ namespace Quatelix
 				}
 				// Visible buttons are centred with 1.2 widths between centres; three buttons of
 				// width 100 start at x = -120 and step by 120.
-				float x = (buttonShareCount > 1) ? -(buttonShareCount - 1) * width * 1.2f / 2 : 0;;
+				float x = (buttonShareCount > 1) ? -(buttonShareCount - 1) * width * 1.2f / 2 : 0;
 				// Width is read from the last visible button, so all buttons are assumed equally
 				// wide.
 				float y = stageHeight * -0.04f;
@@ -128,7 +127,6 @@ namespace Quatelix
 					if (buttonShare != null) {
 						buttonShare.transform.localPosition = new Vector3(x, y, 0);
 						x += width * 1.2f;
-						n1++;
 					}
 				}
 			}

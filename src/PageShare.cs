@@ -52,7 +52,6 @@ namespace Quatelix
 			
 			//button shares
 			if(isInit){
-				int i=0;
 				int foundButtonShare = 0;
 				float buttonShareWidth = 0f;
 				// Null slots belong to disabled networks and are skipped, so only visible buttons
@@ -73,7 +72,6 @@ namespace Quatelix
 					if(buttonShare!=null){
 						buttonShare.transform.localPosition = new Vector3(buttonShareX, buttonShareY, 0f);
 						buttonShareX += buttonShareWidth*1.2f;
-						i++;
 					}
 				}
 			}

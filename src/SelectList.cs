@@ -79,7 +79,6 @@ namespace Quatelix
             _scrollRect.onCompleteDrag += _onCompleteDrag;
 
             _content = _scrollRect.transform.Find("Content").GetComponent<RectTransform>();
-            float sy = GetComponent<RectTransform>().rect.height;
 
             SelectListItem item = transform.Find("Item").GetComponent<SelectListItem>();
             _itemDefaultHeight = item.GetComponent<RectTransform>().rect.height;
